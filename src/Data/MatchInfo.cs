@@ -1,0 +1,5 @@
+namespace DemoAnalyzer.Data;
+public class MatchInfo
+{
+    public string? MapName { get; set; }
+}

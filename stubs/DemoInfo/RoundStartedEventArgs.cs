@@ -1,0 +1,6 @@
+// Stand-in for the DemoInfo demo parser: a round starts.
+namespace DemoInfo;
+
+public class RoundStartedEventArgs : System.EventArgs
+{
+}

@@ -99,7 +99,7 @@ namespace DemoAnalyzer.Analyzers
                 int roundNumber = _matchAnalyzer.CurrentRound;
                 // The end of a smoke can arrive after the round number has moved on to a round not
                 // yet created; the previous round is tried instead. If that round is missing too,
-                // the indexer throws.
+                // the discarded round is searched, as for fire end.
                 if (!RoundData.ContainsKey(roundNumber))
                 {
                     roundNumber--;
@@ -107,7 +107,7 @@ namespace DemoAnalyzer.Analyzers
                 }
                 // The matching start is found by exact equality of the first stored position with
                 // the end position.
-                GrenadeEvent? grenadeEvent = RoundData[roundNumber].GrenadeEvents
+                GrenadeEvent? grenadeEvent = GetRoundData(roundNumber).GrenadeEvents
                     .FirstOrDefault(ge => ge.Positions.FirstOrDefault().Value == new Vector3(e.Position.X, e.Position.Y, e.Position.Z));
                 if (grenadeEvent != null)
                 {

@@ -139,16 +139,16 @@ public class StatsAnalyzer : GenericDemoAnalyzer
             return;
 
         Logger.Debug("Player {@Killer} killed {@Victim}", e.Killer, e.Victim);
-        // Kills without a killer are dropped entirely, so the victim gets no death and keeps their
-        // survive flag.
-        if (e.Killer == null)
-        {
-            return;
-        }
-
         if (!kastStats.ContainsKey(e.Victim.SteamId))
             kastStats.Add(e.Victim.SteamId, new KastOptions());
         kastStats[e.Victim.SteamId].Survive = false;
+
+        // A kill without a killer, such as the bomb or a fall, only counts as the victim's death.
+        if (e.Killer == null)
+        {
+            GetStats(e.Victim).Deaths += 1;
+            return;
+        }
 
         if (!kastStats.ContainsKey(e.Killer.SteamId))
             kastStats.Add(e.Killer.SteamId, new KastOptions());

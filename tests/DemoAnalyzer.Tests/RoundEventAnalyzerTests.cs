@@ -12,6 +12,7 @@ public class RoundEventAnalyzerTests
     {
         var roundEvents = DemoRun.Analyze(DemoRun.Players + """
             player SteamId=0 Name=bot Team=Terrorist
+            SmokeNadeEnded NadeType=Smoke Position=1,1,1
             player SteamId=1 Position=1,2,3 ViewDirectionX=90 ViewDirectionY=10
             BombBeginPlant Player=3 Site=B
             parser CurrentTick=50

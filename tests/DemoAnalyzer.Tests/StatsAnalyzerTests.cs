@@ -36,7 +36,7 @@ public class StatsAnalyzerTests
 
         Assert.Equal(new ulong[] { 1, 2, 3, 4 }, stats.Keys);
         var (ct1, ct2, t1, t2) = (stats[1], stats[2], stats[3], stats[4]);
-        Assert.Equal(("ct1", MatchTeamSide.TeamA, 3, 1, 1), (ct1.Name, ct1.Team, ct1.PlayerKills, ct1.Headshots, ct1.Deaths));
+        Assert.Equal(("ct1", MatchTeamSide.TeamA, 3, 1, 2), (ct1.Name, ct1.Team, ct1.PlayerKills, ct1.Headshots, ct1.Deaths));
         Assert.Equal((100, 10, 1, 1), (ct1.TotalDamage, ct1.TotalTeamDamage, ct1.TeamFlashAssists, ct1.MVPs));
         Assert.Equal((MatchTeamSide.TeamB, 1, 1, 1), (ct2.Team, ct2.Assists, ct2.FlashAssists, ct2.Deaths));
         Assert.Equal((0, 0, 1, 1, 2), (t1.PlayerKills, t1.TotalDamage, t1.Suicides, t1.TeamKills, t1.Deaths));
@@ -48,6 +48,7 @@ public class StatsAnalyzerTests
         PlayerBind Player=5
         MatchStarted
         RoundStart
+        PlayerKilled Victim=5
         parser CurrentTime=10
         PlayerKilled Killer=3 Victim=1
         parser CurrentTime=14.9
@@ -74,7 +75,7 @@ public class StatsAnalyzerTests
         Assert.Equal(0, stats[3].TradedDeaths);
         Assert.Equal((1, 1, 1, 1), (stats[3].EntryTKills, stats[1].EntryCTDeaths, stats[2].EntryCTKills, stats[4].EntryTDeaths));
         Assert.Equal((0, 0), (stats[4].EntryTKills, stats[2].EntryTDeaths));
-        Assert.Equal(new[] { 2, 2, 2, 1, 2 }, new[] { stats[1].KastCounter, stats[2].KastCounter, stats[3].KastCounter, stats[4].KastCounter, stats[5].KastCounter });
+        Assert.Equal(new[] { 2, 2, 2, 1, 1 }, new[] { stats[1].KastCounter, stats[2].KastCounter, stats[3].KastCounter, stats[4].KastCounter, stats[5].KastCounter });
     }
 
     [Fact]

@@ -79,7 +79,7 @@ namespace DemoAnalyzer.Analyzers
                 KeyValuePair<int, RoundData> lastRound = RoundData.Last();
                 // Only grenades with a single recorded position get a second one, at the round end
                 // tick and the same spot, so each has both a start and an end.
-                foreach (var grenade in lastRound.Value.GrenadeEvents.Where(ge => ge.ModelIndex is 505 or 502 or 503 && ge.Positions.Count == 1))
+                foreach (var grenade in lastRound.Value.GrenadeEvents.Where(ge => (EquipmentElement)ge.ModelIndex is EquipmentElement.Smoke or EquipmentElement.Molotov or EquipmentElement.Incendiary && ge.Positions.Count == 1))
                 {
                     // Positions is a Dictionary, so First() gives the earliest position only
                     // because entries are never removed.
